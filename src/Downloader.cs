@@ -18,7 +18,15 @@ namespace Fennevo.Library.WebSite
         public string DownloadHTMLPage(string url)
         {
             string resultString = null;
-            HttpWebRequest objHttp = (HttpWebRequest)WebRequest.Create(url);
+            HttpWebRequest objHttp;
+            try
+            {
+                objHttp = (HttpWebRequest)WebRequest.Create(url);
+            }
+            catch
+            {
+                return null;
+            }
             // Timeout is in milliseconds, so the server gets one second to respond before
             // GetResponse throws and the method returns null.
             objHttp.Timeout = 1000;
@@ -64,8 +72,10 @@ namespace Fennevo.Library.WebSite
         {
             try
             {
-                WebClient webClient = new WebClient();
-                webClient.DownloadFile(url, fileName);
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.DownloadFile(url, fileName);
+                }
                 return true;
             }
             catch
@@ -86,11 +96,15 @@ namespace Fennevo.Library.WebSite
                 HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(url);
                 httpWebRequest.AllowWriteStreamBuffering = true;
                 httpWebRequest.Timeout = 10000;
-                WebResponse webResponse = httpWebRequest.GetResponse();
-                Stream stream = webResponse.GetResponseStream();
-                image = Image.FromStream(stream);
-                webResponse.Close();
-                webResponse.Close();
+                using (WebResponse webResponse = httpWebRequest.GetResponse())
+                {
+                    // The image reads its stream for as long as it lives, so it gets a copy in
+                    // memory rather than the response stream that is closed here.
+                    Stream stream = webResponse.GetResponseStream();
+                    MemoryStream memoryStream = new MemoryStream();
+                    stream.CopyTo(memoryStream);
+                    image = Image.FromStream(memoryStream);
+                }
                 return image;
             }
             catch

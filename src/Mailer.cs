@@ -101,14 +101,15 @@ namespace Fennevo.Library.WebSite
         /// </summary>
         public bool TestConnection()
         {
+            MailMessage mailMessage = new MailMessage();
+            SmtpClient smtpClient = null;
             try
             {
-                MailMessage mailMessage = new MailMessage();
                 mailMessage.From = new MailAddress(this.Email);
                 mailMessage.To.Add(new MailAddress(this.Email));
                 mailMessage.Subject = "Fennevo Mass Mailer";
                 mailMessage.Body = "Fennevo mail connection tester";
-                SmtpClient smtpClient = new SmtpClient(this.Server, this.Port);
+                smtpClient = new SmtpClient(this.Server, this.Port);
                 smtpClient.EnableSsl = this.SSL;
                 smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtpClient.UseDefaultCredentials = false;
@@ -122,10 +123,13 @@ namespace Fennevo.Library.WebSite
                     this.StatusUpdated(this, new EventArgs());
                 smtpClient.Send(mailMessage);
                 mailMessage.Dispose();
-                smtpClient = null;
+                smtpClient.Dispose();
             }
             catch(Exception e)
             {
+                mailMessage.Dispose();
+                if(smtpClient != null)
+                    smtpClient.Dispose();
                 // StatusUpdated fires before ConnectionError, so the error text is already in
                 // Status when ConnectionError handlers run.
                 this.OK = false;
@@ -152,9 +156,10 @@ namespace Fennevo.Library.WebSite
         /// </summary>
         public bool SendEmail(string[] toEmails, string[] toNames, String subject, String message, string[] attachments)
         {
+            MailMessage mailMessage = new MailMessage();
+            SmtpClient smtpClient = null;
             try
             {
-                MailMessage mailMessage = new MailMessage();
                 mailMessage.From = new MailAddress(this.Email, this.Name);
                 // For example, with two addresses and one name the second pass throws, and nothing
                 // is sent.
@@ -168,7 +173,7 @@ namespace Fennevo.Library.WebSite
                 if(attachments != null && attachments.Length > 0)
                     foreach (string attachment in attachments)
                         mailMessage.Attachments.Add(new Attachment(attachment));
-                SmtpClient smtpClient = new SmtpClient(this.Server, this.Port);
+                smtpClient = new SmtpClient(this.Server, this.Port);
                 smtpClient.EnableSsl = this.SSL;
                 smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtpClient.UseDefaultCredentials = false;
@@ -180,10 +185,13 @@ namespace Fennevo.Library.WebSite
                     this.StatusUpdated(this, new EventArgs());
                 smtpClient.Send(mailMessage);
                 mailMessage.Dispose();
-                smtpClient = null;
+                smtpClient.Dispose();
             }
             catch (Exception e)
             {
+                mailMessage.Dispose();
+                if(smtpClient != null)
+                    smtpClient.Dispose();
                 this.OK = false;
                 this.Status = e.Message;
                 if(this.StatusUpdated != null)

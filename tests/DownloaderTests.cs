@@ -25,7 +25,7 @@ namespace Fennevo.Library.WebSite.Tests
         }
 
         [Fact]
-        public void DownloadHTMLPage_returns_the_body_and_null_on_404()
+        public void DownloadHTMLPage_returns_the_body_and_null_on_404_or_a_bad_url()
         {
             Dictionary<string, byte[]> bodies = new Dictionary<string, byte[]> { { "/page", Encoding.UTF8.GetBytes("<p>Hello</p>") } };
             using (PageServer server = new PageServer(bodies))
@@ -33,6 +33,8 @@ namespace Fennevo.Library.WebSite.Tests
                 Downloader downloader = new Downloader();
                 Assert.Equal("<p>Hello</p>", downloader.DownloadHTMLPage(server.Url + "page"));
                 Assert.Null(downloader.DownloadHTMLPage(server.Url + "missing"));
+                Assert.Null(downloader.DownloadHTMLPage(null));
+                Assert.Null(downloader.DownloadHTMLPage("not a url"));
             }
         }
 
